@@ -1,3 +1,7 @@
+// The recorder's namespace is imported here, outside the namespace declaration: imported inside it,
+// the control type AudioSoundRecorder would hide its namespace in every AudioSoundRecorder.X name.
+using AudioSoundRecorder;
+
 namespace InsertRecAtPos
 {
 	using System;
@@ -5,7 +9,6 @@ namespace InsertRecAtPos
 	using System.ComponentModel;
 	using System.Windows.Forms;
 	using System.Runtime.InteropServices;
-	using AudioSoundRecorder;
 
 
 	/// <summary>
