@@ -710,8 +710,8 @@ namespace InsertRecAtPos
       UpdateInputCombos();
 
 			// intialize settings
-			radioButtonFile.Checked = (bool)true;
 			radioButtonInsertion.Checked = true;
+			radioButtonFile.Checked = (bool)true;
 			m_nInsertionPosInMs = 0;
 			m_nOutputFormat = enumEncodingFormats.enFormatWav;
 			radioButtonWav.Checked = (bool)true;
