@@ -227,7 +227,7 @@ namespace AudioSoundRecorder
 
 		public void Pause()
 		{
-			CaptureInput();
+			timerCapture_Tick(this, EventArgs.Empty);
 			m_watchSession.Stop();
 			RecordingPaused?.Invoke(this, EventArgs.Empty);
 		}
@@ -244,7 +244,7 @@ namespace AudioSoundRecorder
 		/// </summary>
 		public enumErrorCodes Stop()
 		{
-			CaptureInput();
+			timerCapture_Tick(this, EventArgs.Empty);
 			m_watchSession.Reset();
 			m_timerCapture.Stop();
 			RecordingStopped?.Invoke(this, new RecordingStoppedEventArgs());
@@ -303,18 +303,13 @@ namespace AudioSoundRecorder
 		/// <summary>
 		/// Appends to the session what the input gave since it started, less the paused time.
 		/// </summary>
-		private void CaptureInput()
+		private void timerCapture_Tick(object sender, System.EventArgs e)
 		{
 			int nSamples = MsToSamples(m_watchSession.ElapsedMilliseconds);
 			while(m_session.Count < nSamples) {
 				m_session.Add(m_input[m_nInputPos]);
 				m_nInputPos = (m_nInputPos + 1) % m_input.Length;
 			}
-		}
-
-		private void timerCapture_Tick(object sender, System.EventArgs e)
-		{
-			CaptureInput();
 			RecordingSize?.Invoke(this, new RecordingSizeEventArgs { nDataSize = m_session.Count * 2 });
 		}
 
