@@ -589,7 +589,8 @@ namespace InsertRecAtPos
 			Pen  blue_pen = new Pen(Color.DarkGreen, 1);
 
 			IntPtr hBmpView = m_hBitmapFull;		
-			Bitmap bitmap = new Bitmap(Image.FromHbitmap(hBmpView), pictureBoxFull.Width, pictureBoxFull.Height);
+			Image imageView = Image.FromHbitmap(hBmpView);
+			Bitmap bitmap = new Bitmap(imageView, pictureBoxFull.Width, pictureBoxFull.Height);
 		    
 			int nDestTotalWidth = pictureBoxFull.Width;
 			int nDestTotalHeight = pictureBoxFull.Height;
@@ -603,6 +604,11 @@ namespace InsertRecAtPos
 
 			// Position 0 draws the marker at the left edge, the start of the previous session.
 			graphics.DrawLine(blue_pen, nCurrInsertionPosInPixels, 0, nCurrInsertionPosInPixels, nDestTotalHeight);			
+
+			// the copies of the view and the pen hold GDI+ memory, freed at each paint
+			imageView.Dispose();
+			bitmap.Dispose();
+			blue_pen.Dispose();
 		}
 
 		private void AnalyzeSound()
@@ -663,6 +669,9 @@ namespace InsertRecAtPos
 			m_nInsertionPosInMs = 0;
 			// Zero peaks turns off both waveform drawing and position picking.
 			m_nTotalWavePeaks = 0;			
+			if(m_hBitmapFull != IntPtr.Zero) {
+				DeleteObject(m_hBitmapFull);
+			}
 			m_hBitmapFull = IntPtr.Zero;			
 			pictureBoxFull.Refresh();
 			
@@ -877,7 +886,10 @@ namespace InsertRecAtPos
 			buttonPlay.Enabled = false;
 			buttonStop.Enabled = false;
 						
-			// With the handle cleared, the paint handler draws nothing while recording.
+			// With the handle freed and cleared, the paint handler draws nothing while recording.
+			if(m_hBitmapFull != IntPtr.Zero) {
+				DeleteObject(m_hBitmapFull);
+			}
 			m_hBitmapFull = IntPtr.Zero;
 			pictureBoxFull.Refresh();
 

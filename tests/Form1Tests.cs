@@ -236,6 +236,12 @@ namespace InsertRecAtPos.Tests
 			Bitmap view = new Bitmap(Image.FromHbitmap(Get<IntPtr>("m_hBitmapFull")));
 			Assert.AreNotEqual(Color.Black.ToArgb(), view.GetPixel(view.Width / 5, view.Height / 2).ToArgb());
 			Assert.AreEqual(Color.Black.ToArgb(), view.GetPixel(view.Width * 4 / 5, view.Height / 2).ToArgb());
+			// each repaint frees what it draws with, so repaints hold no more memory
+			long nBeforeBytes = Process.GetCurrentProcess().WorkingSet64;
+			for(int i = 0; i < 300; i++) {
+				pictureBox.Refresh();
+			}
+			Assert.Less(Process.GetCurrentProcess().WorkingSet64 - nBeforeBytes, 30 << 20);
 
 			int nDuration = Get<AudioSoundRecorder.AudioSoundRecorder>("audioSoundRecorder1").RecordedSound.GetDuration();
 			ClickWaveform(MouseButtons.Left, 2);
