@@ -720,10 +720,10 @@ namespace InsertRecAtPos
 
 			// intialize settings
 			radioButtonInsertion.Checked = true;
-			radioButtonFile.Checked = (bool)true;
+			radioButtonFile.Checked = true;
 			m_nInsertionPosInMs = 0;
 			m_nOutputFormat = enumEncodingFormats.enFormatWav;
-			radioButtonWav.Checked = (bool)true;
+			radioButtonWav.Checked = true;
       audioSoundRecorder1.EncodeFormats.ACM.InitCodecs();
 			m_hBitmapFull = IntPtr.Zero;
 			m_nTotalWavePeaks = 0;
@@ -951,7 +951,7 @@ namespace InsertRecAtPos
 				MessageBox.Show("The selected device is not accessible");
 				// Restoring the previous index raises this handler again, and that device is
 				// verified once more.
-				comboInputDevices.SelectedIndex = (int)m_nCurrInputDevice;
+				comboInputDevices.SelectedIndex = m_nCurrInputDevice;
 			}
 		}
 
@@ -977,25 +977,25 @@ namespace InsertRecAtPos
 		private void radioButtonWav_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
 			ResetFormat(enumEncodingFormats.enFormatWav);
-			radioButtonMemory.Enabled = (bool)true;
+			radioButtonMemory.Enabled = true;
 		}
 		
 		private void radioButtonMP3_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
 			ResetFormat(enumEncodingFormats.enFormatMp3);
-			radioButtonMemory.Enabled = (bool)true;
+			radioButtonMemory.Enabled = true;
 		}
 
 		private void radioButtonWma_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
 			ResetFormat(enumEncodingFormats.enFormatWma);
-			radioButtonMemory.Enabled = (bool)true;
+			radioButtonMemory.Enabled = true;
 		}
 
 		private void radioButtonOgg_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
 			ResetFormat(enumEncodingFormats.enFormatOgg);
-			radioButtonMemory.Enabled = (bool)true;
+			radioButtonMemory.Enabled = true;
 		}
 
 		private void radioButtonAac_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
@@ -1003,15 +1003,15 @@ namespace InsertRecAtPos
 			ResetFormat(enumEncodingFormats.enFormatAac);
 			// AAC only records to a file. Setting radioButtonFile.Checked raises CheckedChanged,
 			// so ResetFormat runs again with AAC already stored.
-			radioButtonMemory.Enabled = (bool)false;
-			radioButtonFile.Checked = (bool)true;
-			radioButtonMemory.Checked = (bool)false;
+			radioButtonMemory.Enabled = false;
+			radioButtonFile.Checked = true;
+			radioButtonMemory.Checked = false;
 		}
 		
 		private void radioButtonInstalledCodec_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
 			ResetFormat(enumEncodingFormats.enFormatACM);
-			radioButtonMemory.Enabled = (bool)true;
+			radioButtonMemory.Enabled = true;
 
 			FormACMCodecs codecDlg = new FormACMCodecs();
 
@@ -1020,7 +1020,7 @@ namespace InsertRecAtPos
 			// Cancelling the codec dialog falls back to WAV instead of leaving ACM selected
 			// without a codec.
 			if(nResult == DialogResult.Cancel) {
-				radioButtonWav.Checked = (bool)true;
+				radioButtonWav.Checked = true;
 				ResetFormat(enumEncodingFormats.enFormatWav);
 				return;
 			}
@@ -1140,7 +1140,7 @@ namespace InsertRecAtPos
 			labelInsertionPosition.Enabled = false;
 			AnalyzeSound();
 			labelSoundDuration.Enabled = true;
-			labelSoundDuration.Text = "Recording duration: " + audioSoundRecorder1.RecordedSound.GetFormattedDuration(false, (bool)true);				
+			labelSoundDuration.Text = "Recording duration: " + audioSoundRecorder1.RecordedSound.GetFormattedDuration(false, true);				
 		}
 
 		private void radioButtonFile_CheckedChanged(object sender, System.EventArgs e)
