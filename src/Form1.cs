@@ -586,29 +586,26 @@ namespace InsertRecAtPos
 			if(m_nTotalWavePeaks == 0) {
 				return;
 			}
-			Pen  blue_pen = new Pen(Color.DarkGreen, 1);
+			Pen green_pen = new Pen(Color.DarkGreen, 1);
 
-			IntPtr hBmpView = m_hBitmapFull;		
-			Image imageView = Image.FromHbitmap(hBmpView);
+			Image imageView = Image.FromHbitmap(m_hBitmapFull);
 			Bitmap bitmap = new Bitmap(imageView, pictureBoxFull.Width, pictureBoxFull.Height);
 		    
 			int nDestTotalWidth = pictureBoxFull.Width;
 			int nDestTotalHeight = pictureBoxFull.Height;
 					
 
-			int nCurrInsertionPosInPixels = m_nInsertionPosInPixels;
-
 			// copy bitmap into stream image display area
 			graphics.DrawImage(bitmap, 0, 0, nDestTotalWidth, nDestTotalHeight);
 
 
 			// Position 0 draws the marker at the left edge, the start of the previous session.
-			graphics.DrawLine(blue_pen, nCurrInsertionPosInPixels, 0, nCurrInsertionPosInPixels, nDestTotalHeight);			
+			graphics.DrawLine(green_pen, m_nInsertionPosInPixels, 0, m_nInsertionPosInPixels, nDestTotalHeight);			
 
 			// the copies of the view and the pen hold GDI+ memory, freed at each paint
 			imageView.Dispose();
 			bitmap.Dispose();
-			blue_pen.Dispose();
+			green_pen.Dispose();
 		}
 
 		private void AnalyzeSound()
