@@ -774,9 +774,9 @@ namespace InsertRecAtPos
 			{
 				// Only the last four characters are checked for a leading dot. For example,
 				// "take.mp3" is kept as typed and "take" becomes "take.wav".
-				string szStr = saveFileDialog1.FileName.Substring(saveFileDialog1.FileName.Length-4, 4);
-				szStr = szStr.ToLower();
-				string szDot = szStr.Substring(0,1);
+				string szLastFourChars = saveFileDialog1.FileName.Substring(saveFileDialog1.FileName.Length-4, 4);
+				szLastFourChars = szLastFourChars.ToLower();
+				string szDot = szLastFourChars.Substring(0,1);
 
 				if(szDot == ".") {
 					m_strOutputPathname = saveFileDialog1.FileName; // user has explicit an extension
