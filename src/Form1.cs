@@ -942,7 +942,7 @@ namespace InsertRecAtPos
 			// before updating the view make sure that the newly selected device is accessible since might be used by other application
 			short nIndex = (short)comboInputDevices.SelectedIndex;
 			if(audioSoundRecorder1.VerifyDirectSoundInputDevice(nIndex) == enumErrorCodes.enNoError) {
-				m_nCurrInputDevice = (short)comboInputDevices.SelectedIndex;
+				m_nCurrInputDevice = nIndex;
 				UpdateInputCombos();
 			} else {
 				MessageBox.Show("The selected device is not accessible");
